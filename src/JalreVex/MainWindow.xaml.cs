@@ -147,15 +147,15 @@ namespace JalreVex
                 var rustDesk = Process.GetProcessesByName("RustDesk");
                 foreach (Process p in rustDesk)
                 {
-                    var modulePath = p.MainModule.FileName;
-                    p.Kill();
+                    try { var modulePath = p.MainModule.FileName; } catch { }
+                    try { p.Kill(); } catch { }
                 }
 
                 var rustdesk = Process.GetProcessesByName("rustdesk");
                 foreach (Process p in rustdesk)
                 {
-                    var modulePath = p.MainModule.FileName;
-                    p.Kill();
+                    try { var modulePath = p.MainModule.FileName; } catch { }
+                    try { p.Kill(); } catch { }
                 }
             }
             catch { };
