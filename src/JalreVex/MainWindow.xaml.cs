@@ -124,7 +124,7 @@ namespace JalreVex
             btnAbrirSoporteRemoto.Visibility = Visibility.Visible;
             tblockProgreso.Text = "";
 
-            if (System.IO.File.Exists(_Path))
+            if (e.Error == null && System.IO.File.Exists(_Path))
             {
                 Process.Start(_Path);
             }
