@@ -24,13 +24,13 @@ namespace JalreVex
 
         private void btnAbrirSoporteRemoto_Click(object sender, RoutedEventArgs e)
         {
-          _DescargarRusDesk();
+          _DescargarRustDesk();
         }
 
         /// <summary>
         /// Descargar el soporte remoto
         /// </summary>
-        private async void _DescargarRusDesk()
+        private async void _DescargarRustDesk()
         {
             try
             {
