@@ -147,14 +147,12 @@ namespace JalreVex
                 var rustDesk = Process.GetProcessesByName("RustDesk");
                 foreach (Process p in rustDesk)
                 {
-                    try { var modulePath = p.MainModule.FileName; } catch { }
                     try { p.Kill(); } catch { }
                 }
 
                 var rustdesk = Process.GetProcessesByName("rustdesk");
                 foreach (Process p in rustdesk)
                 {
-                    try { var modulePath = p.MainModule.FileName; } catch { }
                     try { p.Kill(); } catch { }
                 }
             }
